@@ -6,6 +6,7 @@ namespace NetFwTypeLib
     /// </summary>
     [System.Runtime.InteropServices.ComImport]
     [System.Runtime.InteropServices.Guid("98325047-C671-4174-8D81-DEFCD3F03186")]
+    [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
     [System.Runtime.InteropServices.TypeIdentifier]
     public interface INetFwPolicy2
     {

@@ -14,6 +14,8 @@ namespace InitializationTool.src.control
         /// </summary>
         private static RegistryControl m_this;
 
+        private RxSettingAccessLib m_registryAcc;
+
         public static RegistryControl Instance
         {
             get

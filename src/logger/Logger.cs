@@ -12,7 +12,7 @@ namespace InitializationTool.src.logger
         private static StreamWriter info_ = null;
         private static Object lock_obj_ = null;
 
-        private static LoggerLibWrapper debug_ = null;
+        private static LoggerLibWrapper.LoggerLibWrapper debug_ = null;
 
         private enum LogLevel
         {
@@ -33,7 +33,7 @@ namespace InitializationTool.src.logger
             {
                 lock_obj_ = new Object();
 
-                debug_ = new LoggerLibWrapper();
+                debug_ = new LoggerLibWrapper.LoggerLibWrapper();
                 int id = debug_.GetIdForInitializationTool();
                 debug_.Init(id, "_dbg_");
 

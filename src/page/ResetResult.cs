@@ -2,7 +2,6 @@ using System.Management;
 using Microsoft.Win32;
 using InitializationTool.src.control;
 using InitializationTool.src.logger;
-using InitializationTool.src.crypt;
 using InitializationTool.Properties;
 using System.Windows.Media.Animation;
 

@@ -162,7 +162,7 @@ namespace InitializationTool.src.page
             settings_.IsUseLogoFilePathSetting = (UseLogoFileCheckBox.IsChecked == true);
             settings_.LogoFilePath = LogoFilePathTextbox.Text;
             object[] objs = { page_control_ };
-            page_control_.PageMove(PageId.SETTING_1, objs);
+            page_control_.PageMove(PageId.SETTING_RX, objs);
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace InitializationTool.src.page
             }
             settings_.IsUseLogoFilePathSetting = isUseLogoFilePath;
             object[] objs = { page_control_ };
-            page_control_.PageMove(PageId.SETTING_3, objs);
+            page_control_.PageMove(PageId.SETTING_TX, objs);
         }
 
         private void UseLogoFileCheckBox_Checked(object sender, RoutedEventArgs e)

@@ -150,7 +150,7 @@ namespace InitializationTool.src.page
 			// Results are cleared before leaving, so the next page starting from this map sees it
 			// empty.
 			clearResult();
-			page_control_.PageMove(PageId.MAIN_MENU, page_control_);
+			page_control_.PageMove(PageId.MAIN_MENU, new object[] { page_control_ });
 		}
 
 		//終了ボタン動作
@@ -165,14 +165,14 @@ namespace InitializationTool.src.page
 		private void RestartButtonClick(object sender, RoutedEventArgs e)
 		{
 			clearResult();
-			page_control_.PageMove(PageId.RESTART_PROGRESS, page_control_);
+			page_control_.PageMove(PageId.RESTART_PROGRESS, new object[] { page_control_ });
 		}
 
 		//リセットボタン動作
 		private void ResetButtonClick(object sender, RoutedEventArgs e)
 		{
 			clearResult();
-			page_control_.PageMove(PageId.RESET, page_control_);
+			page_control_.PageMove(PageId.RESET, new object[] { page_control_ });
 		}
 	}
 }

@@ -22,6 +22,7 @@ namespace InitializationTool.src.page
     {
         PageControl page_control_;
         RxSettings settings_;
+        DeviceAccessLibWrapper.DeviceAccessLibWrapper device_access_;
 
         List<DeviceNameFilter> filter_list_;
         const string default_combobox_item_ = "Select list item";
@@ -69,8 +70,8 @@ namespace InitializationTool.src.page
             AudioInterfaceComboBox.Items.Add(default_combobox_item_);
             foreach (var x in filter_list_)
             {
-                Array audio_device_names = null;
-                Array dummy = null;
+                ValueType[] audio_device_names = null;
+                ValueType[] dummy = null;
                 // Device names are fetched again for each filter. A filter is listed only if it
                 // currently counts at least one matching device.
                 device_access_.GetAudioDeviceName(ref audio_device_names, ref dummy);
@@ -273,13 +274,13 @@ namespace InitializationTool.src.page
                     Logger.Debug(string.Format("sup {0}", x.ToString()));
                 }
 
-                Array audio_device_names = null;
-                Array dummy = null;
+                ValueType[] audio_device_names = null;
+                ValueType[] dummy = null;
                 device_access_.GetAudioDeviceName(ref audio_device_names, ref dummy);
 
                 if(audio_device_names != null)
                 {
-                    foreach (string x in audio_device_names)
+                    foreach (var x in audio_device_names)
                     {
                         Logger.Debug(string.Format("in  {0}", x.ToString()));
                     }
@@ -287,7 +288,7 @@ namespace InitializationTool.src.page
 
                 if(dummy != null)
                 {
-                    foreach (string x in dummy)
+                    foreach (var x in dummy)
                     {
                         Logger.Debug(string.Format("out {0}", x.ToString()));
                     }

@@ -183,7 +183,7 @@ namespace InitializationTool.Properties {
         }
 
         /// <summary>
-        ///   HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\ と類似しているローカライズされた文字列を検索します。
+        ///   SYSTEM\CurrentControlSet\Services\ と類似しているローカライズされた文字列を検索します。
         /// </summary>
         public static string kRegKeyServiceConfigPath {
             get {
@@ -255,7 +255,7 @@ namespace InitializationTool.Properties {
         }
         
         /// <summary>
-        ///   [任意]通知する カメラASの値 と類似しているローカライズされた文字列を検索します。
+        ///   [任意]通知する カメラASの値, と類似しているローカライズされた文字列を検索します。
         /// </summary>
         public static string PresetSetting1 {
             get {
@@ -264,7 +264,7 @@ namespace InitializationTool.Properties {
         }
         
         /// <summary>
-        ///   [任意]通知する アプリ名 と類似しているローカライズされた文字列を検索します。
+        ///   [任意]通知する アプリ名, と類似しているローカライズされた文字列を検索します。
         /// </summary>
         public static string PresetSetting2 {
             get {
@@ -273,7 +273,7 @@ namespace InitializationTool.Properties {
         }
         
         /// <summary>
-        ///   [任意]同時アクセス可能数 と類似しているローカライズされた文字列を検索します。
+        ///   [任意]同時アクセス可能数, と類似しているローカライズされた文字列を検索します。
         /// </summary>
         public static string PresetSetting3 {
             get {
