@@ -237,6 +237,11 @@ public class RxSettingAccessLib
     public bool SetDeviceName(string s) { return set("DeviceName", s); }
     public bool SetDeviceChannelNum(string s) { return set("DeviceChannelNum", s); }
     public bool ClearIntercomDeviceIOPatch() { return set("IntercomDeviceIOPatch", new JArray()); }
+    public bool AddIntercomDeviceIOPatch(string input_index, string output_index)
+    {
+        ((JArray)values_["IntercomDeviceIOPatch"]).Add(new JArray(input_index, output_index));
+        return true;
+    }
     public bool SetInputSDIPortNum(string s) { return set("InputSDIPortNum", s); }
     public bool SetInputSDIPort(string s) { return set("InputSDIPort", s); }
     public bool SetOutputSDIPortNum(string s) { return set("OutputSDIPortNum", s); }

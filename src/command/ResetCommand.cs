@@ -87,10 +87,13 @@ namespace InitializationTool.src.command
             RegistryControl.Instance.SetLogoFilePath(rx_logo_file_path);
             RegistryControl.Instance.SetEnableIntercomFunction(0);
             RegistryControl.Instance.SetDeviceName(device_name);
+            RegistryControl.Instance.SetDeviceChannelNum(device_channel_num);
             RegistryControl.Instance.SetInputSDIPortNum(input_sdi_port_num);
             RegistryControl.Instance.SetInputSDIPort(input_sdi_port);
             RegistryControl.Instance.SetOutputSDIPortNum(output_sdi_port_num);
             RegistryControl.Instance.SetOutputSDIPort(output_sdi_port);
+            RegistryControl.Instance.SetP2PAudioSGMode(p2p_audio_sgmode);
+            RegistryControl.Instance.SetP2PVideoSGMode(p2p_video_sgmode);
             RegistryControl.Instance.SetTxAuthUserName(tx_user_name);
             RegistryControl.Instance.SetTxAuthPassword(tx_password);
             RegistryControl.Instance.SetTXCPAddress(tx_ccm_address);
