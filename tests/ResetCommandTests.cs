@@ -18,7 +18,7 @@ namespace InitializationTool.Tests
                 Audio34 = new RxSettings.DeviceChannelInfo(),
             };
 
-            // The reset step's own writes; its caller initRxSetting only adds logging around them.
+            // The reset step's own writes. Its caller initRxSetting logs first, and Logger can't run under Mono.
             var set_rx_setting = typeof(ResetCommand).GetMethod("setRxSetting", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.True((bool)set_rx_setting.Invoke(new ResetCommand(), new object[] { settings }));
 
