@@ -101,14 +101,14 @@ namespace InitializationTool.src.command
                 psi.CreateNoWindow = true;
                 psi.UseShellExecute = false;
                 logger.Logger.Debug(String.Format("execute: {0} {1}", psi.FileName, psi.Arguments));
-                Process.Start(psi).WaitForExit();
+                using (Process process = Process.Start(psi)) process.WaitForExit();
 
                 string argument = String.Format(@"advfirewall firewall add rule name=""qos"" dir=in action=allow program = ""{0}"" enable=yes", path);
                 psi.Arguments = argument;
                 logger.Logger.Debug(String.Format("execute: {0} {1}", psi.FileName, psi.Arguments));
                 // The add is not awaited and its exit code is not read, so true here only means
-                // netsh started, not that the rule exists.
-                Process.Start(psi);
+                // netsh started, not that the rule exists. Dispose only releases the handle.
+                Process.Start(psi).Dispose();
             }
             catch (Exception e)
             {
@@ -130,12 +130,12 @@ namespace InitializationTool.src.command
                 psi.CreateNoWindow = true;
                 psi.UseShellExecute = false;
                 logger.Logger.Debug(String.Format("execute: {0} {1}", psi.FileName, psi.Arguments));
-                Process.Start(psi).WaitForExit();
+                using (Process process = Process.Start(psi)) process.WaitForExit();
 
                 string argument = String.Format(@"advfirewall firewall add rule name=""qos_BandEstimator"" dir=in action=allow program = ""{0}"" enable=yes", path);
                 psi.Arguments = argument;
                 logger.Logger.Debug(String.Format("execute: {0} {1}", psi.FileName, psi.Arguments));
-                Process.Start(psi);
+                Process.Start(psi).Dispose();
             }
             catch (Exception e)
             {
@@ -167,7 +167,8 @@ namespace InitializationTool.src.command
                 psi.UseShellExecute = false;
                 logger.Logger.Debug(String.Format("execute {0} {1}", psi.FileName, psi.Arguments));
                 // Not awaited, so the rules may still be present when this method returns true.
-                Process.Start(psi);
+                // Dispose only releases the handle.
+                Process.Start(psi).Dispose();
             }
             catch (Exception e)
             {
@@ -184,7 +185,7 @@ namespace InitializationTool.src.command
                 psi.CreateNoWindow = true;
                 psi.UseShellExecute = false;
                 logger.Logger.Debug(String.Format("execute {0} {1}", psi.FileName, psi.Arguments));
-                Process.Start(psi);
+                Process.Start(psi).Dispose();
             }
             catch (Exception e)
             {

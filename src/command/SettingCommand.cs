@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
 using InitializationTool.src.control;
@@ -92,6 +93,14 @@ namespace InitializationTool.src.command
             settings.ProcessResultMap[result_key] = (result_value == true) ? "Success" : err_msg;
         }
 
+        // Backslashes before a quote or at the end are doubled and a quote gets one more, so the
+        // value passes as it is inside double quotes. For example a\ gives a\\ and a"b gives a\"b.
+        private static string escapeArgument(string value)
+        {
+            return Regex.Replace(value, @"(\\*)(""|\z)",
+                match => match.Groups[1].Value + match.Groups[1].Value + (match.Groups[2].Length > 0 ? "\\\"" : ""));
+        }
+
         // シリアルNo取得処理
         private bool getSerialNo(object[] param)
         {
@@ -145,11 +154,11 @@ namespace InitializationTool.src.command
             bool ret = true;
 
             List<ResultInformation> info_list = new List<ResultInformation>();
-            // Every service writes its outcome under the same "SettingConfig :" key, so only the
-            // last service's result remains shown.
+            // Every service writes its outcome under the same "SettingConfig :" key. Failures are
+            // written last, so a later success does not hide one.
             ret = service_ctrl_.StopServices(ref info_list);
 
-            foreach (var info in info_list)
+            foreach (var info in info_list.OrderBy(item => !item.ret))
             {
                 setResult((RxSettings)param[0], "SettingConfig :", info.ret, info.err_msg);
             }
@@ -260,12 +269,12 @@ namespace InitializationTool.src.command
             {
                 string rx_un = settings.RX_UserName;
                 string rx_pw = settings.RX_Password;
-                // Double quotes in the user name and password are escaped with a backslash so each
-                // value stays a single quoted argument.
+                // The user name and password are escaped so each value stays a single quoted
+                // argument.
                 string proc_args = string.Format("-ca \"{0}\" -cp \"{1}\" -sa \"{2}\" -aun \"{3}\" -aup \"{4}\" -mn \"{5}\"",
                             settings.RX_CCMAddress, settings.RX_CCMPort, settings.SerialNo,
-                            rx_un.Replace("\"", "\\\""),
-                             rx_pw.Replace("\"", "\\\""), model_name);
+                            escapeArgument(rx_un),
+                             escapeArgument(rx_pw), model_name);
 
                 if (settings.IsUseLogoFilePathSetting)
                 {
@@ -281,7 +290,7 @@ namespace InitializationTool.src.command
                 if (settings.IO_Config != RxSettings.two_output)
                 {
                     proc_args = string.Format("{0}  -txun \"{1}\" -txup \"{2}\" -txa \"{3}\" -txp \"{4}\"",
-                         proc_args, (settings.TX_UserName ?? "").Replace("\"", "\\\""), (settings.TX_Password ?? "").Replace("\"", "\\\""),
+                         proc_args, escapeArgument(settings.TX_UserName ?? ""), escapeArgument(settings.TX_Password ?? ""),
                          settings.TX_CCMAddress, settings.TX_CCMPort);
                 }
 
@@ -316,6 +325,8 @@ namespace InitializationTool.src.command
                     CreateNoWindow = true,          // 実行中に黒画面表示しない
                     UseShellExecute = false,        // プロセスをシェル実行しない
                 });
+                // Standard error is read while waiting, so a full pipe cannot stop the process.
+                var err_read = process.StandardError.ReadToEndAsync();
 
                 // プロセスの終了を待つ
                 int timeout = RegistryControl.Instance.GetProcessStartUpWaitTime();
@@ -336,7 +347,7 @@ namespace InitializationTool.src.command
                 // プロセス終了コード
                 int exit_code = process.ExitCode;
                 // 標準ｴﾗｰ出物結果
-                string err_output = process.StandardError.ReadToEnd();
+                string err_output = err_read.Result;
 
                 process.Close();
                 process.Dispose();

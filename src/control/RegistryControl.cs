@@ -563,6 +563,7 @@ namespace InitializationTool.src.control
                 {
                     value = regValue;
                 }
+                reg.Close();
             }
             return value;
         }

@@ -102,6 +102,7 @@ namespace InitializationTool.src.control
             if (Reg.Load() == false)
             {
                 MessageBox.Show("Rx Setting File is Broken. Please ReInstall RX1 Streaming Receiver.", "Setting File Error", MessageBoxButton.OK);
+                Reg.FinalizeDatabase();
                 return false;
             }
 

@@ -59,13 +59,21 @@ namespace InitializationTool.src.logger
             }
         }
 
+        /// <summary>
+        /// Runs under the lock, so no log call is writing while the writers are released; each log
+        /// call takes its own copy of the lock object, so a call already waiting still gets it.
+        /// </summary>
         public static void Uninitialize()
         {
-            debug_.Uninit();
+            lock (lock_obj_)
+            {
+                debug_.Uninit();
 
-            lock_obj_ = null;
-            debug_ = null;
-            info_ = null;
+                lock_obj_ = null;
+                debug_ = null;
+                info_?.Close();
+                info_ = null;
+            }
         }
 
         /// <summary>
@@ -88,31 +96,35 @@ namespace InitializationTool.src.logger
         }
 
         /// <summary>
-        /// Only Info goes to the dated file; Error, Warn and Debug go to the wrapper library under
-        /// the lock.
+        /// Only Info goes to the dated file; Error, Warn and Debug go to the wrapper library. All
+        /// four write under the lock.
         /// </summary>
         public static void Info(string msg)
         {
-            if (info_ == null) return;
-            log(info_, msg, LogLevel.Info);
+            Object lock_obj = lock_obj_;
+            if (info_ == null || lock_obj == null) return;
+            lock (lock_obj) { if (info_ != null) log(info_, msg, LogLevel.Info); }
         }
 
         public static void Error(string msg)
         {
-            if (debug_ == null || lock_obj_ == null) return;
-            lock (lock_obj_) { debug_.ErrorLog(msg); }
+            Object lock_obj = lock_obj_;
+            if (debug_ == null || lock_obj == null) return;
+            lock (lock_obj) { debug_?.ErrorLog(msg); }
         }
 
         public static void Warn(string msg)
         {
-            if (debug_ == null || lock_obj_ == null) return;
-            lock (lock_obj_) { debug_.WarnLog(msg); }
+            Object lock_obj = lock_obj_;
+            if (debug_ == null || lock_obj == null) return;
+            lock (lock_obj) { debug_?.WarnLog(msg); }
         }
 
         public static void Debug(string msg)
         {
-            if (debug_ == null || lock_obj_ == null) return;
-            lock (lock_obj_) { debug_.DebugLog(msg); }
+            Object lock_obj = lock_obj_;
+            if (debug_ == null || lock_obj == null) return;
+            lock (lock_obj) { debug_?.DebugLog(msg); }
         }
 
         private static string createLogMessage(string msg)

@@ -351,9 +351,10 @@ namespace InitializationTool.src.model
         /// </summary>
         public void FinalizePortCheck()
         {
-            // With a live run, NotifyFinalize is deferred to RecieveProcessEnd in the FINALIZE
-            // state; otherwise it fires here immediately.
-            if (this.NowModelState == ModelState.PROCESS_RUNNING)
+            // With a live run, or a cancelled one whose helper has not yet exited, NotifyFinalize is
+            // deferred to RecieveProcessEnd in the FINALIZE state; otherwise it fires here
+            // immediately.
+            if (this.NowModelState == ModelState.PROCESS_RUNNING || this.NowModelState == ModelState.CANCELING)
             {
                 // プロセスが実行中の場合, キャンセル状態になる
                 this.NowModelState = ModelState.FINALIZE;

@@ -94,7 +94,19 @@ namespace InitializationTool.src.page
 
             //ファイルのサイズは1920x1080か
             //ファイルのピクセルフォーマットが24bit or 32bitか
-            using (System.Drawing.Image img = System.Drawing.Image.FromFile(logoFilePath))
+            // FromFile throws OutOfMemoryException for content that is no image it can read.
+            System.Drawing.Image img;
+            try
+            {
+                img = System.Drawing.Image.FromFile(logoFilePath);
+            }
+            catch (System.OutOfMemoryException)
+            {
+                showErrorDialog("The file type is invalid. Please select a .jpg or .bmp file.");
+                Logger.Warn("The file type is invalid. Please select a .jpg or .bmp file.");
+                return false;
+            }
+            using (img)
             {
                 int width = img.Width;
                 int height = img.Height;

@@ -179,7 +179,20 @@ namespace InitializationTool.src.page
 
 
                 //ファイルサイズチェック
-                using (var image = System.Drawing.Image.FromFile(file_path))
+                // FromFile throws OutOfMemoryException for content that is no image it can read.
+                System.Drawing.Image image;
+                try
+                {
+                    image = System.Drawing.Image.FromFile(file_path);
+                }
+                catch (OutOfMemoryException)
+                {
+                    showErrorDialog(String.Format("The file type is invalid. Please select a .jpg or .bmp file."));
+                    Logger.Warn(String.Format("The file type is invalid. Please select a .jpg or .bmp file."));
+
+                    return false;
+                }
+                using (image)
                 {
                     int width = image.Width;
                     int height = image.Height;

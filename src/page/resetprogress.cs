@@ -40,14 +40,16 @@ namespace InitializationTool.src.page
 
             // Every step runs even after an earlier one fails, and its result is reported on its
             // own.
+            bool ret = true;
             foreach ( KeyValuePair<System.Func<object[], bool>, string> def in process_list )
             {
                 bool result = def.Key(param);
                 notifyResultText(result);
+                if (!result) ret = false;
             }
 
-            // Always returns true; step failures reach the user only through notifyResultText.
-            return true;
+            // False when any step failed.
+            return ret;
         }
 
         /**

@@ -75,6 +75,10 @@ namespace InitializationTool.src.page.filter
             //デバイス複数出力対応にとりあえず対応
             if (count_ != 0) return count_;
 
+            // A count of 0 is worked out again, from empty lists.
+            input_device_name_.Clear();
+            output_device_name_.Clear();
+
             //デバイス名取得
             createDeviceNameList(input_device_name, input_device_name_);
             // Indices are counted over every name that contains the key, including disabled ones.
