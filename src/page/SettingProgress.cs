@@ -1,17 +1,15 @@
 using System;
 using System.Windows;
 using System.Collections.Generic;
-using Page = InitializationTool.src.control.PageControl;
-using Settings = InitializationTool.src.control.RxSettings;
-using PageId = InitializationTool.src.control.PageId;
-using CMD = InitializationTool.src.command;
+using InitializationTool.src.command;
+using InitializationTool.src.control;
 
 
 namespace InitializationTool.src.page
 {
 	class SettingProgress : ProgressPage
 	{
-		public SettingProgress(Page page_control, Settings settings)
+		public SettingProgress(PageControl page_control, RxSettings settings)
 			: base(page_control, settings)
 		{
 			this.CurrentId = PageId.SETTING_PROGRESS;
@@ -49,17 +47,17 @@ namespace InitializationTool.src.page
 
 		private bool GetSerialNo(object[] param)
 		{
-			return this.executeCommand(param, CMD.CommandId.CMD_ID_SETTING_GET_SERIAL_NUM, (string msg) => { displayProgress(msg); }, "GetSerialNo");
+			return this.executeCommand(param, CommandId.CMD_ID_SETTING_GET_SERIAL_NUM, (string msg) => { displayProgress(msg); }, "GetSerialNo");
 		}
 
 		private bool setRegistry(object[] param)
 		{
-			return this.executeCommand(param, CMD.CommandId.CMD_ID_SETTING_REGISTRY, (string msg) => { displayProgress(msg); }, "SettingConfig");
+			return this.executeCommand(param, CommandId.CMD_ID_SETTING_REGISTRY, (string msg) => { displayProgress(msg); }, "SettingConfig");
 		}
 
 		private bool startRxServer(object[] param)
 		{
-			return this.executeCommand(param, CMD.CommandId.CMD_ID_SETTING_START_SERVICE, (string msg) => { displayProgress(msg); }, "RxServer Starting");
+			return this.executeCommand(param, CommandId.CMD_ID_SETTING_START_SERVICE, (string msg) => { displayProgress(msg); }, "RxServer Starting");
 		}
 
 		private bool connectCCM(object[] param)
@@ -68,12 +66,12 @@ namespace InitializationTool.src.page
 			// The CCM address is taken from settings when the step runs, so the progress text
 			// shows the value saved on the earlier pages.
 			String msg1 = String.Format("Connect to CCM ({0})", ccm_address);
-			return this.executeCommand(param, CMD.CommandId.CMD_ID_SETTING_CONNECT_CCM, (string msg) => { displayProgress(msg); }, msg1);
+			return this.executeCommand(param, CommandId.CMD_ID_SETTING_CONNECT_CCM, (string msg) => { displayProgress(msg); }, msg1);
 		}
 
 		private bool checkMsq(object[] param)
 		{
-			return this.executeCommand(param, CMD.CommandId.CMD_ID_SETTING_CHECK_MSQ, (string msg) => { displayProgress(msg); }, "MSQ Checking");
+			return this.executeCommand(param, CommandId.CMD_ID_SETTING_CHECK_MSQ, (string msg) => { displayProgress(msg); }, "MSQ Checking");
 		}
 
 

@@ -6,11 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
+using InitializationTool.src.control;
 using InitializationTool.src.logger;
-using Settings = InitializationTool.src.control.RxSettings;
-using Page = InitializationTool.src.control.PageControl;
-using PageId = InitializationTool.src.control.PageId;
-using Hkpc = InitializationTool.src.control.HkpcControl;
 
 
 namespace InitializationTool.src.page
@@ -18,10 +15,10 @@ namespace InitializationTool.src.page
 	/// <summary>
 	/// setting_sdi.xaml の相互作用ロジック
 	/// </summary>
-	public partial class SettingSDIPage : System.Windows.Controls.Page
+	public partial class SettingSDIPage : Page
 	{
-		private Page page_control_;
-		private Settings settings_;
+		private PageControl page_control_;
+		private RxSettings settings_;
 		static readonly Brush disable_color = new SolidColorBrush(Color.FromArgb(255, 153, 153, 153));
 		const string two_output = "Use both SDI 1/2 connectors and SDI 3/4 connectors as outputs";
 		const string one_input_one_output = "1-stream to output SDI-3/4 pair, and input from SDI-1 and output 1-stream";
@@ -29,7 +26,7 @@ namespace InitializationTool.src.page
 		const string two_input_one_output_sg = "1-stream to output SDI-3/4 pair, and output color bars to 2-streams";
 		const string one_input_one_output_sg = "1-stream to output SDI-3/4 pair, and output color bars to 1-streams";
 
-		public SettingSDIPage(Page page_control, Settings settings)
+		public SettingSDIPage(PageControl page_control, RxSettings settings)
 		{
 			InitializeComponent();
 			this.page_control_ = page_control;
@@ -72,26 +69,26 @@ namespace InitializationTool.src.page
         private void initComboBoxItemList()
         {
             SdiIO.Items.Clear();
-            SdiIO.Items.Add(new { Id = 0, Name = two_output });
+            SdiIO.Items.Add(new { Id = RxSettings.two_output, Name = two_output });
 
             // Only the PWS-110RX1A model, and only when P2P is in use, gets the input and
             // colour-bar modes; every other case is held to the two-output mode.
             bool isUse2013 = false;
             if (settings_.IsUseP2P)
             {
-                Hkpc hkpc = new Hkpc();
-                string model = hkpc.GetModelName();
+                HkpcControl hkpc_ctrl = new HkpcControl();
+                string model = hkpc_ctrl.GetModelName();
                 if (model == "PWS-110RX1A") isUse2013 = true;
             }
             if (isUse2013)
             {
-                SdiIO.Items.Add(new { Id = 1, Name = one_input_one_output });
-                SdiIO.Items.Add(new { Id = 4, Name = one_input_one_output_sg });
+                SdiIO.Items.Add(new { Id = RxSettings.one_output_one_input, Name = one_input_one_output });
+                SdiIO.Items.Add(new { Id = RxSettings.one_output_one_input_sg, Name = one_input_one_output_sg });
 
                 // A stored IO_Config that is not in the list for this model falls back to
                 // two-output, rather than leaving the combo box with no selection.
                 if (SdiIO.Items.Cast<dynamic>().Where(item => item.Id == settings_.IO_Config).Count() == 0)
-                    SdiIO.SelectedValue = Settings.two_output;
+                    SdiIO.SelectedValue = RxSettings.two_output;
                 else
                     SdiIO.SelectedValue = settings_.IO_Config;
             }
@@ -99,7 +96,7 @@ namespace InitializationTool.src.page
             {
                 // SelectedIndex is given a settings constant, which only works while two_output
                 // equals the index of the single item added above (index 0).
-                SdiIO.SelectedIndex = Settings.two_output;
+                SdiIO.SelectedIndex = RxSettings.two_output;
                 // The combo box is locked through hit testing and tab stop, because IsReadOnly
                 // alone does not stop a non-editable ComboBox from opening.
                 SdiIO.IsReadOnly = true;
@@ -293,7 +290,7 @@ namespace InitializationTool.src.page
 
             object[] page_param = { page_control_ };
             // Two-output mode skips the TX settings page and goes straight to intercom settings.
-            if (item.Id == Settings.two_output)
+            if (item.Id == RxSettings.two_output)
                 page_control_.PageMove(PageId.SETTING_INTERCOM, page_param);
             else
                 page_control_.PageMove(PageId.SETTING_TX, page_param);
