@@ -139,11 +139,11 @@ namespace InitializationTool.src.logger
             int linenum = frame.GetFileLineNumber();
 
             string[] messages = msg.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-            string str1 = string.Format("{0}{1}{2}",
+            string location = string.Format("{0}{1}{2}",
                 (filepath != "" ? filepath + "," : filepath),
                 (methodbase != null ? methodbase.ToString() + "," : ""),
                 (linenum == 0 ? "" : linenum.ToString()));
-            return string.Format("{0}: {1}", str1, msg);
+            return string.Format("{0}: {1}", location, msg);
         }
 
         private static void log(StreamWriter writer, string msg, LogLevel level)
@@ -168,7 +168,7 @@ namespace InitializationTool.src.logger
                     level_msg = "<e>";
                     break;
             }
-            string str1 = string.Format("[{0}/{1}/{2} {3}:{4}:{5}] {6}",
+            string header = string.Format("[{0}/{1}/{2} {3}:{4}:{5}] {6}",
                 dt.Year.ToString().PadLeft(4, '0'),
                 dt.Month.ToString().PadLeft(2, '0'),
                 dt.Day.ToString().PadLeft(2, '0'),
@@ -178,8 +178,8 @@ namespace InitializationTool.src.logger
                 level_msg);
             foreach (string message in messages)
             {
-                string buf2 = string.Format("{0} {1}\n", str1, message);
-                writer.Write(buf2);
+                string line = string.Format("{0} {1}\n", header, message);
+                writer.Write(line);
             }
             // Flushed on every call so the file holds all lines written so far even if the process
             // ends without closing the writer.

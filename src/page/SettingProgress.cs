@@ -65,8 +65,8 @@ namespace InitializationTool.src.page
 			String ccm_address = this.settings_.RX_CCMAddress;
 			// The CCM address is taken from settings when the step runs, so the progress text
 			// shows the value saved on the earlier pages.
-			String msg1 = String.Format("Connect to CCM ({0})", ccm_address);
-			return this.executeCommand(param, CommandId.CMD_ID_SETTING_CONNECT_CCM, (string msg) => { displayProgress(msg); }, msg1);
+			String progress_msg = String.Format("Connect to CCM ({0})", ccm_address);
+			return this.executeCommand(param, CommandId.CMD_ID_SETTING_CONNECT_CCM, (string msg) => { displayProgress(msg); }, progress_msg);
 		}
 
 		private bool checkMsq(object[] param)

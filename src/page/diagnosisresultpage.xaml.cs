@@ -76,9 +76,9 @@ namespace InitializationTool.src.page
 
 			init();
 
-			foreach (KeyValuePair<string, string> xx in settings_.ProcessResultMap){
-				Logger.Info(xx.Value);
-				setResult(xx);
+			foreach (KeyValuePair<string, string> result in settings_.ProcessResultMap){
+				Logger.Info(result.Value);
+				setResult(result);
 			}
 
 			//ウィンドウがアクティブになるまで待機

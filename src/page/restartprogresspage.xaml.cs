@@ -104,7 +104,7 @@ namespace InitializationTool.src.page
                 return;
             }
 
-            var dispa_ = Dispatcher;
+            var dispatcher = Dispatcher;
 
             // The steps block while they wait (displayProgress sleeps), so they run on a
             // thread-pool thread rather than the UI thread.
@@ -113,7 +113,7 @@ namespace InitializationTool.src.page
                 bool ret = execute(p);
                 // Page moves must happen on the UI thread. The text is cleared after the move, so
                 // a later Loaded on this page sees empty text and runs again.
-                dispa_.Invoke((Action)(() => {
+                dispatcher.Invoke((Action)(() => {
                     object[] param = { page_control_, CurrentId, ret };
                     page_control_.PageMove(PageId.RESTART_RESULT, param);
                     cache_text_ = "";
@@ -205,7 +205,7 @@ namespace InitializationTool.src.page
         /// </summary>
         public string NotifyText(string notify_str, eTextMode mode)
         {
-            var dispa_ = Dispatcher;
+            var dispatcher = Dispatcher;
 
             updateText(notify_str, mode);
 
@@ -213,7 +213,7 @@ namespace InitializationTool.src.page
             // here.
             Action drawthread = () =>
             {
-                dispa_.Invoke((Action)(() =>
+                dispatcher.Invoke((Action)(() =>
                 {
                     prog_text_.Text = cache_text_;
                 }));
@@ -234,14 +234,14 @@ namespace InitializationTool.src.page
         {
             Logger.Debug("executeCommand enter.");
 
-            var dispa_ = Dispatcher;
+            var dispatcher = Dispatcher;
 
             bool ret = false;
             // 非同期でコマンド実行
             Action run_command = () => {
                 ret = factory_.Execute(id, param);
 
-                dispa_.Invoke((Action)(() => {
+                dispatcher.Invoke((Action)(() => {
                     is_running_ = false;
                 }));
             };

@@ -71,11 +71,11 @@ namespace InitializationTool.src.page
             foreach (var x in filter_list_)
             {
                 ValueType[] audio_device_names = null;
-                ValueType[] dummy = null;
+                ValueType[] output_device_names = null;
                 // Device names are fetched again for each filter. A filter is listed only if it
                 // currently counts at least one matching device.
-                device_access_.GetAudioDeviceName(ref audio_device_names, ref dummy);
-                if (x.GetDeviceCount(ref audio_device_names, ref dummy) > 0)
+                device_access_.GetAudioDeviceName(ref audio_device_names, ref output_device_names);
+                if (x.GetDeviceCount(ref audio_device_names, ref output_device_names) > 0)
                 {
                     AudioInterfaceComboBox.Items.Add(x.GetKey());
                 }
@@ -217,20 +217,20 @@ namespace InitializationTool.src.page
                     // Restores the saved pair choice. Each saved index key is turned back into its
                     // display name through the filter, then that name is selected in the matching
                     // box.
-                    var TestList = new List<Tuple<string, List<KeyValuePair<string, string>>, Action<string>>>();
-                    TestList.Add(Tuple.Create<string, List<KeyValuePair<string, string>>, Action<string>>(
+                    var restore_list = new List<Tuple<string, List<KeyValuePair<string, string>>, Action<string>>>();
+                    restore_list.Add(Tuple.Create<string, List<KeyValuePair<string, string>>, Action<string>>(
                         settings_.Audio12.inputIndex, device_name_filter.input_device_name_
                         , (string s) => { AudioIn12ComboBox.SelectedItem = s; })
                         );
-                    TestList.Add(Tuple.Create<string, List<KeyValuePair<string, string>>, Action<string>>(
+                    restore_list.Add(Tuple.Create<string, List<KeyValuePair<string, string>>, Action<string>>(
                         settings_.Audio12.outputIndex, device_name_filter.output_device_name_
                         , (string s) => { AudioOut12ComboBox.SelectedItem = s; })
                         );
-                    foreach (var x2 in TestList)
+                    foreach (var restore in restore_list)
                     {
                         string item = "";
-                        device_name_filter.GetDeviceName(x2.Item1, x2.Item2, ref item);
-                        x2.Item3(item);
+                        device_name_filter.GetDeviceName(restore.Item1, restore.Item2, ref item);
+                        restore.Item3(item);
                     }
 
                     break;
@@ -275,8 +275,8 @@ namespace InitializationTool.src.page
                 }
 
                 ValueType[] audio_device_names = null;
-                ValueType[] dummy = null;
-                device_access_.GetAudioDeviceName(ref audio_device_names, ref dummy);
+                ValueType[] output_device_names = null;
+                device_access_.GetAudioDeviceName(ref audio_device_names, ref output_device_names);
 
                 if(audio_device_names != null)
                 {
@@ -286,9 +286,9 @@ namespace InitializationTool.src.page
                     }
                 }
 
-                if(dummy != null)
+                if(output_device_names != null)
                 {
-                    foreach (var x in dummy)
+                    foreach (var x in output_device_names)
                     {
                         Logger.Debug(string.Format("out {0}", x.ToString()));
                     }
