@@ -103,8 +103,7 @@ namespace InitializationTool.src.command
                 logger.Logger.Debug(String.Format("execute: {0} {1}", psi.FileName, psi.Arguments));
                 using (Process process = Process.Start(psi)) process.WaitForExit();
 
-                string argument = String.Format(@"advfirewall firewall add rule name=""qos"" dir=in action=allow program = ""{0}"" enable=yes", path);
-                psi.Arguments = argument;
+                psi.Arguments = String.Format(@"advfirewall firewall add rule name=""qos"" dir=in action=allow program = ""{0}"" enable=yes", path);
                 logger.Logger.Debug(String.Format("execute: {0} {1}", psi.FileName, psi.Arguments));
                 // The add is not awaited and its exit code is not read, so true here only means
                 // netsh started, not that the rule exists. Dispose only releases the handle.
@@ -132,8 +131,7 @@ namespace InitializationTool.src.command
                 logger.Logger.Debug(String.Format("execute: {0} {1}", psi.FileName, psi.Arguments));
                 using (Process process = Process.Start(psi)) process.WaitForExit();
 
-                string argument = String.Format(@"advfirewall firewall add rule name=""qos_BandEstimator"" dir=in action=allow program = ""{0}"" enable=yes", path);
-                psi.Arguments = argument;
+                psi.Arguments = String.Format(@"advfirewall firewall add rule name=""qos_BandEstimator"" dir=in action=allow program = ""{0}"" enable=yes", path);
                 logger.Logger.Debug(String.Format("execute: {0} {1}", psi.FileName, psi.Arguments));
                 Process.Start(psi).Dispose();
             }

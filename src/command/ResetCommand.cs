@@ -178,11 +178,10 @@ namespace InitializationTool.src.command
             }
             else
             {
-                string del_cache_dir = log_dir;
-                Logger.Debug(string.Format("delete logfile path: {0}", del_cache_dir));
+                Logger.Debug(string.Format("delete logfile path: {0}", log_dir));
                 // Only top-level files matching *.log are removed; subfolders and other files
                 // stay.
-                string[] files = System.IO.Directory.GetFiles(del_cache_dir, "*.log");
+                string[] files = System.IO.Directory.GetFiles(log_dir, "*.log");
                 foreach (string path in files)
                 {
                     // A file that cannot be deleted is only logged, so the step still reports

@@ -149,7 +149,6 @@ namespace InitializationTool.src.command
             Logger.Debug("stopService enter.");
             if (param[0] == null)
                 return false;
-            _ = (RxSettings)param[0];
 
             bool ret = true;
 
@@ -340,7 +339,7 @@ namespace InitializationTool.src.command
 
                     Logger.Warn(string.Format("{0} Start Up Failed", reg_path));
                     err_msg = "Connection failed: Time out";
-                    setResult((RxSettings)param[0], string.Format("Connect to CCM ({0}) :", settings.RX_CCMAddress), false, err_msg);
+                    setResult(settings, string.Format("Connect to CCM ({0}) :", settings.RX_CCMAddress), false, err_msg);
                     return false;
                 }
 
@@ -361,7 +360,7 @@ namespace InitializationTool.src.command
                     Logger.Warn(string.Format("stderr: {0}", log_out));
                     err_msg = string.Format("Connection failed: {0}", log_out);
                     //結果格納
-                    setResult((RxSettings)param[0], string.Format("Connect to CCM ({0}) :", settings.RX_CCMAddress), false, err_msg);
+                    setResult(settings, string.Format("Connect to CCM ({0}) :", settings.RX_CCMAddress), false, err_msg);
                     return false;
                 }
 
@@ -391,16 +390,16 @@ namespace InitializationTool.src.command
             }
 
             //結果格納
-            if (param[0] != null)
-                setResult((RxSettings)param[0], string.Format("Connect to CCM ({0}) :", settings.RX_CCMAddress), ret, err_msg);
+            if (settings != null)
+                setResult(settings, string.Format("Connect to CCM ({0}) :", settings.RX_CCMAddress), ret, err_msg);
 
             Logger.Debug(string.Format("connectCcm exit. ret: {0}", ret));
 
             //設定成功時は設定履歴に追加
             if (ret == true)
             {
-                ((RxSettings)param[0]).HistoryUpdated = true;
-                ((RxSettings)param[0]).ShrinkSettingHistory();
+                settings.HistoryUpdated = true;
+                settings.ShrinkSettingHistory();
             }
 
             return ret;

@@ -138,7 +138,6 @@ namespace InitializationTool.src.logger
             MethodBase methodbase = frame.GetMethod();
             int linenum = frame.GetFileLineNumber();
 
-            string[] messages = msg.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
             string location = string.Format("{0}{1}{2}",
                 (filepath != "" ? filepath + "," : filepath),
                 (methodbase != null ? methodbase.ToString() + "," : ""),

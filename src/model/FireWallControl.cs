@@ -95,8 +95,7 @@ namespace InitializationTool.src.model
             catch (Exception e)
             {
                 Logger.Error("Set Firewall Rule Error. " + e.Message);
-                var errorMessage = Properties.Resources.ErrorMsgFirewall;
-                PrepareMessage = errorMessage;
+                PrepareMessage = Properties.Resources.ErrorMsgFirewall;
                 // The finally block still runs, so the list is cleared even on failure.
                 return false;
             }

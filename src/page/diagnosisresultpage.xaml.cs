@@ -43,20 +43,11 @@ namespace InitializationTool.src.page
 			// Refresh, back, forward, next and previous page are bound to a no-op handler, so
 			// keyboard or mouse navigation keys do nothing here and navigation goes only through
 			// PageControl.
-			CommandBinding firstCommandBinding = new CommandBinding(NavigationCommands.Refresh, DoNothing);
-			CommandBindings.Add(firstCommandBinding);
-
-			CommandBinding secondCommandBinding = new CommandBinding(NavigationCommands.BrowseBack, DoNothing);
-			CommandBindings.Add(secondCommandBinding);
-
-			CommandBinding thirdCommandBinding = new CommandBinding(NavigationCommands.BrowseForward, DoNothing);
-			CommandBindings.Add(thirdCommandBinding);
-
-			CommandBinding fourthCommandBinding = new CommandBinding(NavigationCommands.NextPage, DoNothing);
-			CommandBindings.Add(fourthCommandBinding);
-
-			CommandBinding fifthCommandBinding = new CommandBinding(NavigationCommands.PreviousPage, DoNothing);
-			CommandBindings.Add(fifthCommandBinding);
+			CommandBindings.Add(new CommandBinding(NavigationCommands.Refresh, DoNothing));
+			CommandBindings.Add(new CommandBinding(NavigationCommands.BrowseBack, DoNothing));
+			CommandBindings.Add(new CommandBinding(NavigationCommands.BrowseForward, DoNothing));
+			CommandBindings.Add(new CommandBinding(NavigationCommands.NextPage, DoNothing));
+			CommandBindings.Add(new CommandBinding(NavigationCommands.PreviousPage, DoNothing));
 
 		}
 
@@ -72,7 +63,7 @@ namespace InitializationTool.src.page
 		/// </summary>
 		private async void Page_Loaded(object sender, RoutedEventArgs e)
 		{
-			Window wnd = Window.GetWindow((DependencyObject)this);
+			Window wnd = Window.GetWindow(this);
 
 			init();
 

@@ -113,12 +113,12 @@ namespace InitializationTool.src.page
                 bool ret = execute(p);
                 // Page moves must happen on the UI thread. The text is cleared after the move, so
                 // a later Loaded on this page sees empty text and runs again.
-                dispatcher.Invoke((Action)(() => {
+                dispatcher.Invoke(() => {
                     object[] param = { page_control_, CurrentId, ret };
                     page_control_.PageMove(PageId.RESTART_RESULT, param);
                     cache_text_ = "";
                     NotifyText("", eTextMode.OverWrite);
-                }));
+                });
             };
             run_execute.BeginInvoke(null, null);
         }
@@ -213,10 +213,10 @@ namespace InitializationTool.src.page
             // here.
             Action drawthread = () =>
             {
-                dispatcher.Invoke((Action)(() =>
+                dispatcher.Invoke(() =>
                 {
                     prog_text_.Text = cache_text_;
-                }));
+                });
             };
             drawthread.BeginInvoke(null, null);
 
@@ -241,9 +241,9 @@ namespace InitializationTool.src.page
             Action run_command = () => {
                 ret = factory_.Execute(id, param);
 
-                dispatcher.Invoke((Action)(() => {
+                dispatcher.Invoke(() => {
                     is_running_ = false;
-                }));
+                });
             };
             // This is set before the worker starts, so displayProgress cannot see false before the
             // command has even begun.

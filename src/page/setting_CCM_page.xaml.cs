@@ -35,11 +35,11 @@ namespace InitializationTool.src.page
 
             // When the effects of the effect display of the control operating in this page is not suppressed
             // Restart of software may occur with a particular device.
-            this.CommandBindings.Add(new CommandBinding(NavigationCommands.Refresh, new ExecutedRoutedEventHandler(this.DoNothing)));
-            this.CommandBindings.Add(new CommandBinding(NavigationCommands.BrowseBack, new ExecutedRoutedEventHandler(this.DoNothing)));
-            this.CommandBindings.Add(new CommandBinding(NavigationCommands.BrowseForward, new ExecutedRoutedEventHandler(this.DoNothing)));
-            this.CommandBindings.Add(new CommandBinding(NavigationCommands.NextPage, new ExecutedRoutedEventHandler(this.DoNothing)));
-            this.CommandBindings.Add(new CommandBinding(NavigationCommands.PreviousPage, new ExecutedRoutedEventHandler(this.DoNothing)));
+            this.CommandBindings.Add(new CommandBinding(NavigationCommands.Refresh, this.DoNothing));
+            this.CommandBindings.Add(new CommandBinding(NavigationCommands.BrowseBack, this.DoNothing));
+            this.CommandBindings.Add(new CommandBinding(NavigationCommands.BrowseForward, this.DoNothing));
+            this.CommandBindings.Add(new CommandBinding(NavigationCommands.NextPage, this.DoNothing));
+            this.CommandBindings.Add(new CommandBinding(NavigationCommands.PreviousPage, this.DoNothing));
         }
 
         /// <summary>

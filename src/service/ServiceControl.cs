@@ -194,8 +194,7 @@ namespace InitializationTool.src.service
                     return true;
                 }
 
-                ServiceController sc = null;
-                using (sc = new ServiceController(svc_name))
+                using (ServiceController sc = new ServiceController(svc_name))
                 {
                     sc.Start();
 
@@ -356,7 +355,7 @@ namespace InitializationTool.src.service
                         }
                         else
                         {
-                            inParams["StartMode"] = (mode).ToString();
+                            inParams["StartMode"] = mode.ToString();
                         }
 
                         try

@@ -16,7 +16,7 @@ namespace InitializationTool.src.page.filter
         /// <summary>
         /// Every mono device is shown under this one fixed name instead of its own suffix.
         /// </summary>
-        private static readonly string io_display_name = $"Headset 1-CH";
+        private static readonly string io_display_name = "Headset 1-CH";
 
         /// <summary>
         /// コンストラクタ
