@@ -36,7 +36,7 @@ namespace InitializationTool.Tests
         private void storeHistoryEntry(string address, string user, string key)
         {
             var reg = RegistryControl.Instance;
-            reg.SetCCMAccress(address);
+            reg.SetCCMAddress(address);
             reg.SetCCMPort("443");
             reg.SetAuthUserName(user);
             reg.SetAuthPassword(key);

@@ -80,7 +80,7 @@ namespace InitializationTool.src.command
             // before FinalizeDatabase so the writes are kept.
             RegistryControl.Instance.OpenDatabase();
             // レジストリ設定情報の書き込み
-            RegistryControl.Instance.SetCCMAccress(rx_ccm_address);
+            RegistryControl.Instance.SetCCMAddress(rx_ccm_address);
             RegistryControl.Instance.SetCCMPort(rx_port);
             RegistryControl.Instance.SetAuthUserName(rx_user_name);
             RegistryControl.Instance.SetAuthPassword(rx_password);

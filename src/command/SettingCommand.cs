@@ -441,7 +441,7 @@ namespace InitializationTool.src.command
                 return true;
             }
 
-            int board_num = RegistryControl.Instance.GeSDIBoardNum();
+            int board_num = RegistryControl.Instance.GetSDIBoardNum();
             Logger.Debug(string.Format("board_num: {0}", board_num));
 
             MsqControlLibWrapper.MsqControlLibWrapper msq_if = new MsqControlLibWrapper.MsqControlLibWrapper();

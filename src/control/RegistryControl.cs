@@ -84,7 +84,7 @@ namespace InitializationTool.src.control
         }
 
         // 接続先CCMアドレスを取得する
-        public string GetCCMAccress()
+        public string GetCCMAddress()
         {
             // The address and port here are the receiver-side values (RXC). The sending side uses
             // GetTXCPAddress and GetTXCPPort.
@@ -98,7 +98,7 @@ namespace InitializationTool.src.control
         }
 
         // RTMPアドレスを取得する
-        public string GetRTMPAccress()
+        public string GetRTMPAddress()
         {
             return m_registryAcc.GetRTMPAccress();
         }
@@ -116,7 +116,7 @@ namespace InitializationTool.src.control
         }
 
         // SDI入力ボード数を取得する
-        public int GeSDIBoardNum()
+        public int GetSDIBoardNum()
         {
             return m_registryAcc.SdiBoardNum();
         }
@@ -332,7 +332,7 @@ namespace InitializationTool.src.control
         }
 
         // 接続先CCMアドレスを設定する
-        public bool SetCCMAccress(string s)
+        public bool SetCCMAddress(string s)
         {
             return m_registryAcc.SetRXCAccress(s);
         }

@@ -12,14 +12,14 @@ using System.Windows;
 namespace InitializationTool.src.control
 {
     /// <summary>
-    /// Working copy of the receiver settings that the tool edits. Initialiaze fills it from the
+    /// Working copy of the receiver settings that the tool edits. Initialize fills it from the
     /// settings store, and the history methods keep SettingHistory ordered as presets first, then
     /// recent servers.
     /// </summary>
     public class RxSettings
     {
         /// <summary>
-        /// Values for IO_Config. SetSdiIoInfo maps each one to a port layout, and Initialiaze maps
+        /// Values for IO_Config. SetSdiIoInfo maps each one to a port layout, and Initialize maps
         /// the stored layout back.
         /// </summary>
         static public readonly int two_output = 0;
@@ -77,7 +77,7 @@ namespace InitializationTool.src.control
         /// Returns false only when the settings store can be neither opened nor created, or cannot
         /// be loaded. Each failure shows a message box first.
         /// </summary>
-        public bool Initialiaze()
+        public bool Initialize()
         {
             // アンインストール時にデータベースを削除すると、アンインストーラがデータベースファイルを削除できない模様
             // メモリを解放しないのが原因っぽいので、databaseファイルの存在は厳密にチェックしない
@@ -106,7 +106,7 @@ namespace InitializationTool.src.control
                 return false;
             }
 
-            RX_CCMAddress = Reg.GetCCMAccress();
+            RX_CCMAddress = Reg.GetCCMAddress();
             RX_CCMPort = Reg.GetCCMPort();
 
             SerialNo = "";
@@ -227,7 +227,7 @@ namespace InitializationTool.src.control
         /// <summary>
         /// Sets IO_Config and rewrites all six port fields for it. Port lists are comma-separated,
         /// e.g. "1,2" with a count of "2". An unknown io_config is stored but leaves IO_Param
-        /// unchanged. IO_Param must already exist, which Initialiaze ensures.
+        /// unchanged. IO_Param must already exist, which Initialize ensures.
         /// </summary>
         public void SetSdiIoInfo(int io_config)
         {
@@ -281,7 +281,7 @@ namespace InitializationTool.src.control
 
         public void MigrateToSettingHistory()
         {
-            string current_address = Reg.GetCCMAccress();
+            string current_address = Reg.GetCCMAddress();
             ObservableCollection<WSettingHistory> current_history = Reg.GetSettingHistory();
 
             // Seeds the history only while it is empty and an address is stored. Once the history
@@ -381,7 +381,7 @@ namespace InitializationTool.src.control
         }
 
         /// <summary>
-        /// Opens and loads the store itself, so it does not depend on Initialiaze. It passes the
+        /// Opens and loads the store itself, so it does not depend on Initialize. It passes the
         /// preset addresses and the limit to the store's shrink.
         /// </summary>
         public void ShrinkSettingHistory()

@@ -142,14 +142,14 @@ namespace InitializationTool.src.model
         /// Only the first error is kept. Clearing and re-adding it raises ErrorsChanged twice, so
         /// bound views show it again.
         /// </summary>
-        protected void ReNotifyPropertyError(string propatyName)
+        protected void ReNotifyPropertyError(string propertyName)
         {
-            var errors = GetErrorsG(propatyName).ToList();
+            var errors = GetErrorsG(propertyName).ToList();
             if (errors.Count > 0)
             {
                 var error = errors[0];
-                UpdateValidationError(propatyName, "");
-                UpdateValidationError(propatyName, error);
+                UpdateValidationError(propertyName, "");
+                UpdateValidationError(propertyName, error);
             }
         }
     }

@@ -21,7 +21,7 @@ namespace InitializationTool.src.model
         public DelegateNotifyFinalize NotifyFinalize;
 
         /// <summary>
-        /// RecieveProcessEnd uses this state to decide whether a finished helper chains into the
+        /// ReceiveProcessEnd uses this state to decide whether a finished helper chains into the
         /// UDP check, ends the run, or completes a finalize.
         /// </summary>
         public enum ModelState
@@ -56,10 +56,10 @@ namespace InitializationTool.src.model
             // model内部の通知デリゲートの設定
             _ccmModel.NotifyPortCheckResult += this.GetNowCheckingState;
             _rxModel.NotifyPortCheckResult += this.GetNowCheckingState;
-            _ccmModel.NotifyErrorMessage += this.RecieveErrorMessage;
-            _rxModel.NotifyErrorMessage += this.RecieveErrorMessage;
-            _ccmModel.NotifyProcessEnd += this.RecieveProcessEnd;
-            _rxModel.NotifyProcessEnd += this.RecieveProcessEnd;
+            _ccmModel.NotifyErrorMessage += this.ReceiveErrorMessage;
+            _rxModel.NotifyErrorMessage += this.ReceiveErrorMessage;
+            _ccmModel.NotifyProcessEnd += this.ReceiveProcessEnd;
+            _rxModel.NotifyProcessEnd += this.ReceiveProcessEnd;
 
             // Every TCP property change is forwarded to the UDP model, which only reacts to
             // "HostName" and copies the TCP host while the two still match.
@@ -183,7 +183,7 @@ namespace InitializationTool.src.model
         /// <summary>
         /// プロセスから受信したエラーメッセージを取得
         /// </summary>
-        private void RecieveErrorMessage(string errorMessage)
+        private void ReceiveErrorMessage(string errorMessage)
         {
             // 通常どちらもがチェック中になることはない。
             // 先についた方のエラーを扱うことにする
@@ -211,9 +211,9 @@ namespace InitializationTool.src.model
         /// <summary>
         /// モデル側からプロセス終了通知を受け取る
         /// </summary>
-        private void RecieveProcessEnd(string protocolName)
+        private void ReceiveProcessEnd(string protocolName)
         {
-            InitializationTool.src.logger.Logger.Debug("RecieveProcessEnd. " + protocolName + " check end.");
+            InitializationTool.src.logger.Logger.Debug("ReceiveProcessEnd. " + protocolName + " check end.");
             // Reached on the dispatcher thread, after the submodel has already dropped its process
             // reference.
             switch (this.NowModelState)
@@ -232,12 +232,12 @@ namespace InitializationTool.src.model
                         // TCPがエラーなく終了し, かつ UDPのチェックが有効なら
                         if (this.ErrorMessage == "" && this.RxModel.IsChecked)
                         {
-                            InitializationTool.src.logger.Logger.Debug("RecieveProcessEnd. UDP check start.");
+                            InitializationTool.src.logger.Logger.Debug("ReceiveProcessEnd. UDP check start.");
                             this.RxModel.PortCheckStart();      // UDPのチェック開始
                         }
                         else
                         {
-                            InitializationTool.src.logger.Logger.Debug("RecieveProcessEnd. check completed.");
+                            InitializationTool.src.logger.Logger.Debug("ReceiveProcessEnd. check completed.");
                             // The handler runs while the state is still PROCESS_RUNNING; the state
                             // becomes IDLE only after it returns.
                             this.NotifyCheckEnd.Invoke();
@@ -246,7 +246,7 @@ namespace InitializationTool.src.model
                     }
                     else if (protocolName == "UDP")
                     {
-                        InitializationTool.src.logger.Logger.Debug("RecieveProcessEnd. check completed.");
+                        InitializationTool.src.logger.Logger.Debug("ReceiveProcessEnd. check completed.");
                         this.NotifyCheckEnd.Invoke();
                         this.NowModelState = ModelState.IDLE;            // 終了
                     }
@@ -255,14 +255,14 @@ namespace InitializationTool.src.model
                 case ModelState.CANCELING:
 
                     // キャンセルされていたら終了
-                    InitializationTool.src.logger.Logger.Debug("RecieveProcessEnd. check canceled.");
+                    InitializationTool.src.logger.Logger.Debug("ReceiveProcessEnd. check canceled.");
                     this.NotifyCheckEnd.Invoke();
                     this.NowModelState = ModelState.IDLE;
 
                     break;
                 case ModelState.FINALIZE:
                     // モデルを初期化して, 終了すること
-                    InitializationTool.src.logger.Logger.Debug("RecieveProcessEnd. check filalize.");
+                    InitializationTool.src.logger.Logger.Debug("ReceiveProcessEnd. check filalize.");
                     // The owner is told to finalize only once the helper has exited, so nothing is
                     // torn down under a live process.
                     this.NotifyFinalize.Invoke();
@@ -280,7 +280,7 @@ namespace InitializationTool.src.model
             //チェック結果の初期化
             this.NowModelState = ModelState.PROCESS_RUNNING;
             // Results and ErrorMessage are reset first so per-port states start at IDLE and
-            // RecieveErrorMessage accepts a new first error.
+            // ReceiveErrorMessage accepts a new first error.
             this.NowPortCheckState = CheckState.RUNNING;
             this.IsCcmCheckEnd = false;
             this.IsRxCheckEnd = false;
@@ -292,7 +292,7 @@ namespace InitializationTool.src.model
             if (this.CCMModel.IsChecked)
             {
                 // Only one helper is started here; when TCP is checked, UDP follows from
-                // RecieveProcessEnd. IsCanPortCheckStart rejects the case where neither side is
+                // ReceiveProcessEnd. IsCanPortCheckStart rejects the case where neither side is
                 // checked.
                 this.CCMModel.PortCheckStart();
             }
@@ -352,7 +352,7 @@ namespace InitializationTool.src.model
         public void FinalizePortCheck()
         {
             // With a live run, or a cancelled one whose helper has not yet exited, NotifyFinalize is
-            // deferred to RecieveProcessEnd in the FINALIZE state; otherwise it fires here
+            // deferred to ReceiveProcessEnd in the FINALIZE state; otherwise it fires here
             // immediately.
             if (this.NowModelState == ModelState.PROCESS_RUNNING || this.NowModelState == ModelState.CANCELING)
             {

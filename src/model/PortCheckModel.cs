@@ -28,7 +28,7 @@ namespace InitializationTool.src.model
         /// <summary>
         /// Process側からの通知タイプ
         /// </summary>
-        private enum RecieveCUIMessageType
+        private enum ReceiveCUIMessageType
         {
             UNKNOWN,
             RESULT,
@@ -272,7 +272,7 @@ namespace InitializationTool.src.model
                 // Example: "-u <host> 5000 20 ", giving the protocol flag, host, first port and
                 // port count.
                 this.assistToolProcess.StartInfo.Arguments = protocol + " " + HostName + " " + BeginNumber + " " + PortMaxNum.ToString() + " ";
-                this.assistToolProcess.OutputDataReceived += RecieveProcessOutput;
+                this.assistToolProcess.OutputDataReceived += ReceiveProcessOutput;
                 // Without this, Exited is never raised and the process end would never be
                 // reported.
                 this.assistToolProcess.EnableRaisingEvents = true;
@@ -325,7 +325,7 @@ namespace InitializationTool.src.model
         /// <summary>
         /// CUIプロセスからの受信メッセージを処理する
         /// </summary>
-        private void RecieveProcessOutput(object sender, DataReceivedEventArgs e)
+        private void ReceiveProcessOutput(object sender, DataReceivedEventArgs e)
         {
             string message = e.Data;
 
@@ -333,12 +333,12 @@ namespace InitializationTool.src.model
             int resultPortNumber = 0;
             bool resultIsSuccess = false;
             string errorMessage = "";
-            RecieveCUIMessageType recieveType = ParseRecieveOutput(message, out errorMessage, out resultPortNumber, out resultIsSuccess);
+            ReceiveCUIMessageType receiveType = ParseReceiveOutput(message, out errorMessage, out resultPortNumber, out resultIsSuccess);
 
             // メッセージ解析結果により, 分岐
-            switch (recieveType)
+            switch (receiveType)
             {
-                case RecieveCUIMessageType.RESULT:
+                case ReceiveCUIMessageType.RESULT:
                     {
                         // The index is relative to the begin number. Example: begin 5000 and
                         // result port 5001 give index 1.
@@ -351,7 +351,7 @@ namespace InitializationTool.src.model
                         }
                     }
                     break;
-                case RecieveCUIMessageType.END:
+                case ReceiveCUIMessageType.END:
                     {
                         // Ports the helper never answered become NG, so GetNowCheckingState stops
                         // reporting RUNNING after the end.
@@ -370,7 +370,7 @@ namespace InitializationTool.src.model
                         }
                     }
                     break;
-                case RecieveCUIMessageType.ERROR:
+                case ReceiveCUIMessageType.ERROR:
                     {
                         if (null != this.NotifyErrorMessage)
                         {
@@ -384,7 +384,7 @@ namespace InitializationTool.src.model
                         }
                     }
                     break;
-                case RecieveCUIMessageType.UNKNOWN:
+                case ReceiveCUIMessageType.UNKNOWN:
                 default:
                     break;
 
@@ -396,7 +396,7 @@ namespace InitializationTool.src.model
         /// <summary>
         /// プロセスから受け取ったべた文字列を解析する
         /// </summary>
-        private RecieveCUIMessageType ParseRecieveOutput(string message, out string errorMessage, out int resultPortNumber, out bool isSuccess)
+        private ReceiveCUIMessageType ParseReceiveOutput(string message, out string errorMessage, out int resultPortNumber, out bool isSuccess)
         {
             resultPortNumber = 0;
             isSuccess = false;
@@ -405,13 +405,13 @@ namespace InitializationTool.src.model
             // メッセージが空なら, 不明
             if ((message == "") || (message == null))
             {
-                return RecieveCUIMessageType.UNKNOWN;      // 不明
+                return ReceiveCUIMessageType.UNKNOWN;      // 不明
             }
 
             // メッセージの解析
             // [ERROR | RESULT | END] ... ERRORはエラーメッセージ, RESULTはチェック情報, ENDはプロセス終了, それ以外は不明とする
-            string[] splited = message.Split(' ');
-            string result = splited[0];
+            string[] split = message.Split(' ');
+            string result = split[0];
 
             switch (result)
             {
@@ -419,38 +419,38 @@ namespace InitializationTool.src.model
                     {
                         // Replace drops every occurrence of the first token followed by a space,
                         // not only the leading one.
-                        errorMessage = message.Replace(splited[0] + " ", "");
+                        errorMessage = message.Replace(split[0] + " ", "");
                         Logger.Error("recieve cui message :" + message);
-                        return RecieveCUIMessageType.ERROR;    // エラー
+                        return ReceiveCUIMessageType.ERROR;    // エラー
                     }
                 case "-END":
                     {
                         Logger.Debug("recieve cui message :" + message);
-                        return RecieveCUIMessageType.END;      // 終了. プロトコルの情報は見てないが, これが出たら, そのまま終了したことが言えているため.
+                        return ReceiveCUIMessageType.END;      // 終了. プロトコルの情報は見てないが, これが出たら, そのまま終了したことが言えているため.
                     }
                 case "-RESULT":
                     {
                         Logger.Debug("recieve cui message :" + message);
                         // A result for the other protocol is ignored, so only this model's own
                         // results land in its list.
-                        if (splited[1] != this.ProcessArgumentsProtocolName)
+                        if (split[1] != this.ProcessArgumentsProtocolName)
                         {
-                            return RecieveCUIMessageType.UNKNOWN; // 想定通りのプロトコルではなかった
+                            return ReceiveCUIMessageType.UNKNOWN; // 想定通りのプロトコルではなかった
                         }
                         break;
                     }
                 default:
-                    return RecieveCUIMessageType.UNKNOWN;      // 不明
+                    return ReceiveCUIMessageType.UNKNOWN;      // 不明
             }
 
             // 数字でない場合は不明.
-            if (Int32.TryParse(splited[2], out resultPortNumber) == false)
+            if (Int32.TryParse(split[2], out resultPortNumber) == false)
             {
-                return RecieveCUIMessageType.UNKNOWN;      // 不明
+                return ReceiveCUIMessageType.UNKNOWN;      // 不明
             }
 
             // 成功/失敗の情報を解析
-            switch (splited[3])
+            switch (split[3])
             {
                 case "Success.":
                     isSuccess = true;
@@ -459,10 +459,10 @@ namespace InitializationTool.src.model
                     isSuccess = false;
                     break;
                 default:
-                    return RecieveCUIMessageType.UNKNOWN;  // 不明
+                    return ReceiveCUIMessageType.UNKNOWN;  // 不明
             }
 
-            return RecieveCUIMessageType.RESULT;           // 出力型
+            return ReceiveCUIMessageType.RESULT;           // 出力型
         }
 
 

@@ -54,13 +54,13 @@ namespace InitializationTool.src.page
 			UserNameTextbox.Text = settings_.TX_UserName;
 			PasswordBox.Password = settings_.TX_Password;
 			PlanePasswordBox.Text = settings_.TX_Password;
-			updateUserNnameView();
+			updateUserNameView();
 			// The label and box visibility follow the saved password, so TX_Password must not be
 			// null here.
 			updatePasswordView(settings_.TX_Password.Length);
 		}
 
-		private void updateUserNnameView()
+		private void updateUserNameView()
 		{
 			if (UserNameTextbox.Text.Length == 0)
 			{
@@ -284,7 +284,7 @@ namespace InitializationTool.src.page
 
 		private void UserNameTextbox_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			updateUserNnameView();
+			updateUserNameView();
 		}
 
 		private void PlanePasswordBox_TextChanged(object sender, TextChangedEventArgs e)

@@ -47,7 +47,7 @@ namespace InitializationTool
             port_check_vm_ = new PortCheckViewModel();
 
             //設定初期化
-            if (!settings_.Initialiaze())  //Ver1.2.2にて変更
+            if (!settings_.Initialize())  //Ver1.2.2にて変更
             {
                 // If settings fail to load, the process ends before any page is shown.
                 System.Environment.Exit(0);
