@@ -73,12 +73,12 @@ namespace InitializationTool.src.page
 				using (System.IO.FileStream fs = new System.IO.FileStream(licencePath, System.IO.FileMode.Open))
 				{
 					// 表示位置の先頭合わせ
-					EuraLabel.ScrollToHome();
+					EULALabel.ScrollToHome();
 					// 表示位置の変更忘れの為にクリア
-					EuraLabel.Document.Blocks.Clear();
+					EULALabel.Document.Blocks.Clear();
 					// Loading through the selection after clearing the blocks replaces the whole
 					// document with the RTF content.
-					EuraLabel.Selection.Load(fs, DataFormats.Rtf);
+					EULALabel.Selection.Load(fs, DataFormats.Rtf);
 				}
 			}
 		}

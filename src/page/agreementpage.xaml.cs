@@ -77,10 +77,10 @@ namespace InitializationTool.src.page
 				using (System.IO.FileStream fs = new System.IO.FileStream(licencePath, System.IO.FileMode.Open))
 				{
 					// 表示位置の先頭合わせ
-					EuraLabel.ScrollToHome();
+					EULALabel.ScrollToHome();
 					// 表示位置の変更忘れの為にクリア
-					EuraLabel.Document.Blocks.Clear();
-					EuraLabel.Selection.Load(fs, DataFormats.Rtf);
+					EULALabel.Document.Blocks.Clear();
+					EULALabel.Selection.Load(fs, DataFormats.Rtf);
 				}
 			}
 		}

@@ -30,7 +30,7 @@ namespace InitializationTool.src.page
             InitializeComponent();
             this.page_control_ = page_control;
             this.settings_ = settings;
-            CCMAdressTextbox.DataContext = settings.SettingHistory;
+            CCMAddressComboBox.DataContext = settings.SettingHistory;
             InitText();
 
             // When the effects of the effect display of the control operating in this page is not suppressed
@@ -69,7 +69,7 @@ namespace InitializationTool.src.page
             {
                 // 初期化ではないとき(編集) / 初期化中かつ接続情報の初期値を選択してた(初期化)
                 // 先頭要素を選択することで、TextboxにもYAMLの値が入る
-                this.CCMAdressTextbox.SelectedIndex = 0;
+                this.CCMAddressComboBox.SelectedIndex = 0;
                 return;
             }
             // If no history entry name matches the saved address, nothing is selected and the
@@ -79,8 +79,8 @@ namespace InitializationTool.src.page
                 // YAMLファイルから取得したデバイス名に対応するインデックスを取得
                 if (settings_.SettingHistory[i].Name == settings_.RX_CCMAddress)
                 {
-                    // SelctionChangedが呼ばれる
-                    this.CCMAdressTextbox.SelectedIndex = i;
+                    // SelectionChangedが呼ばれる
+                    this.CCMAddressComboBox.SelectedIndex = i;
                     break;
                 }
             }
@@ -91,11 +91,11 @@ namespace InitializationTool.src.page
         /// </summary>
         private void InitText()
         {
-            this.CCMAdressTextbox.Text = settings_.RX_CCMAddress;
+            this.CCMAddressComboBox.Text = settings_.RX_CCMAddress;
             this.CCMPortTextbox.Text = settings_.RX_CCMPort;
             this.UserNameTextbox.Text = settings_.RX_UserName;
             this.PasswordBox.Password = settings_.RX_Password;
-            this.PlanePasswordBox.Text = settings_.RX_Password;
+            this.PlainPasswordBox.Text = settings_.RX_Password;
             updateUserNameView();
             updatePasswordView(settings_.RX_Password.Length);
         }
@@ -131,25 +131,25 @@ namespace InitializationTool.src.page
             // cell over the gray placeholder label, which is why their backgrounds are
             // transparent.
             if (true == this.ShowPassword.IsChecked) {
-                this.PlanePasswordBox.Visibility = Visibility.Visible;
+                this.PlainPasswordBox.Visibility = Visibility.Visible;
                 this.PasswordBox.Visibility = Visibility.Collapsed;
             }
             else {
-                this.PlanePasswordBox.Visibility = Visibility.Collapsed;
+                this.PlainPasswordBox.Visibility = Visibility.Collapsed;
                 this.PasswordBox.Visibility = Visibility.Visible;
             }
         }
 
         /// <summary>
         /// 入力文字列を取得
-        /// パスワード表示時はPlanePasswordBoxで入力した文字列を取得
+        /// パスワード表示時はPlainPasswordBoxで入力した文字列を取得
         /// それ以外はPasswordBoxで入力した文字列を取得
         /// </summary>
         /// <returns>入力文字列</returns>
         private String getInputPassword()
         {
             if (true == this.ShowPassword.IsChecked) {
-                return this.PlanePasswordBox.Text;
+                return this.PlainPasswordBox.Text;
             }
             return this.PasswordBox.Password;
         }
@@ -204,13 +204,13 @@ namespace InitializationTool.src.page
             try {
                 // CheckHostName returns Unknown for empty text and for a host with a port or a
                 // path, and the default branch rejects those cases.
-                UriHostNameType hostname = Uri.CheckHostName(this.CCMAdressTextbox.Text);
+                UriHostNameType hostname = Uri.CheckHostName(this.CCMAddressComboBox.Text);
                 Logger.Debug(string.Format("hostname type: {0}", hostname));
                 switch (hostname) {
                     case UriHostNameType.Dns:
                         // 名前解決のみ確認する。
                         // Networkが不調な場合も入力にミスがなくてもエラーになってしまう。
-                        Dns.GetHostAddresses(this.CCMAdressTextbox.Text);
+                        Dns.GetHostAddresses(this.CCMAddressComboBox.Text);
                         // Ping反応はダメ。RXでは名前解決を行って問題無い場合正常に終了
                         // (Most RX model respond to ping, but some don't.)
                         break;
@@ -218,12 +218,12 @@ namespace InitializationTool.src.page
                     case UriHostNameType.IPv4:
                     case UriHostNameType.IPv6:
                         IPAddress address;
-                        if (IPAddress.TryParse(this.CCMAdressTextbox.Text, out address) == false) {
+                        if (IPAddress.TryParse(this.CCMAddressComboBox.Text, out address) == false) {
                             throw new FormatException();
                         }
                         // IPアドレス有効性。有効値か確認。
                         // 特定の値もエラー
-                        if (this.CCMAdressTextbox.Text == "0.0.0.0") {
+                        if (this.CCMAddressComboBox.Text == "0.0.0.0") {
                             throw new FormatException();
                         }
                         break;
@@ -315,7 +315,7 @@ namespace InitializationTool.src.page
         {
             // Back saves the fields without validating them, so invalid entries survive a round
             // trip to the main menu.
-            settings_.RX_CCMAddress = CCMAdressTextbox.Text;
+            settings_.RX_CCMAddress = CCMAddressComboBox.Text;
             settings_.RX_CCMPort = CCMPortTextbox.Text;
             settings_.RX_UserName = UserNameTextbox.Text;
             settings_.RX_Password = getInputPassword();
@@ -339,7 +339,7 @@ namespace InitializationTool.src.page
                 return;
             }
 
-            settings_.RX_CCMAddress = CCMAdressTextbox.Text;
+            settings_.RX_CCMAddress = CCMAddressComboBox.Text;
             settings_.RX_CCMPort = CCMPortTextbox.Text;
             settings_.RX_UserName = UserNameTextbox.Text;
             settings_.RX_Password = getInputPassword();
@@ -355,9 +355,9 @@ namespace InitializationTool.src.page
         }
 
         //入力文字列が変更されたとき、ラベルの表示処理を行う
-        private void PlanePasswordBox_TextChanged(object sender, TextChangedEventArgs e)
+        private void PlainPasswordBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            updatePasswordView(this.PlanePasswordBox.Text.Length);
+            updatePasswordView(this.PlainPasswordBox.Text.Length);
         }
 
         //入力文字列が変更されたとき、ラベルの表示処理を行う
@@ -371,10 +371,10 @@ namespace InitializationTool.src.page
         {
             // The hidden box may be stale, so the visible text is copied across before the views
             // are switched. Otherwise the shown password would differ from what was typed.
-            this.PlanePasswordBox.Text = this.PasswordBox.Password;
-            updatePasswordView(this.PlanePasswordBox.Text.Length);
-            this.PlanePasswordBox.Focus();
-            this.PlanePasswordBox.SelectionStart = this.PlanePasswordBox.Text.Length;
+            this.PlainPasswordBox.Text = this.PasswordBox.Password;
+            updatePasswordView(this.PlainPasswordBox.Text.Length);
+            this.PlainPasswordBox.Focus();
+            this.PlainPasswordBox.SelectionStart = this.PlainPasswordBox.Text.Length;
         }
 
         //パスワード表示切替
@@ -382,28 +382,28 @@ namespace InitializationTool.src.page
         {
             // The reverse copy keeps PasswordBox current, because getInputPassword reads whichever
             // box is active.
-            this.PasswordBox.Password = this.PlanePasswordBox.Text;
+            this.PasswordBox.Password = this.PlainPasswordBox.Text;
             updatePasswordView(this.PasswordBox.Password.Length);
             this.PasswordBox.Focus();
             // The caret goes to the end of the password, using the plain box's length, which
             // equals the password just copied.
-            SetSelection(this.PasswordBox, this.PlanePasswordBox.Text.Length, 0);
+            SetSelection(this.PasswordBox, this.PlainPasswordBox.Text.Length, 0);
         }
 
         //接続先IPコンボボックス変更
-        private void CCMAdressTextbox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void CCMAddressComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            WSettingHistory setting =(WSettingHistory)CCMAdressTextbox.SelectedItem;
+            WSettingHistory setting =(WSettingHistory)CCMAddressComboBox.SelectedItem;
             // A null SelectedItem occurs when the editable combo box's text no longer matches a
             // history entry; the fields then keep what the user typed. Unchecking Show Password
             // here leaves PasswordBox as the active field, which both password boxes have just
             // been given.
             if (setting != null) {
                 //YAMLファイルの値が入る
-                this.CCMAdressTextbox.Text = setting.streaming_receiver_settings.ccm_address;
+                this.CCMAddressComboBox.Text = setting.streaming_receiver_settings.ccm_address;
                 this.CCMPortTextbox.Text = setting.streaming_receiver_settings.ccm_port;
                 this.UserNameTextbox.Text = setting.streaming_receiver_settings.ccm_user_name;
-                this.PlanePasswordBox.Text = setting.streaming_receiver_settings.ccm_key;
+                this.PlainPasswordBox.Text = setting.streaming_receiver_settings.ccm_key;
                 this.PasswordBox.Password = setting.streaming_receiver_settings.ccm_key;
                 this.ShowPassword.IsChecked = false;
             }

@@ -55,7 +55,7 @@ namespace InitializationTool.src.page
 
         private void initPage()
         {
-            EnableItercomFunction.IsChecked = settings_.IsEnableIntercomFunction;
+            EnableIntercomFunction.IsChecked = settings_.IsEnableIntercomFunction;
             initComboBoxItemList();
 
             updateComboBox(false, AudioIn12ComboBox);
@@ -312,7 +312,7 @@ namespace InitializationTool.src.page
             {
                 // On later visits the combo boxes are rebuilt only when the checkbox no longer
                 // matches the saved flag. Otherwise the user's current choices stay as they are.
-                if (EnableItercomFunction.IsChecked != settings_.IsEnableIntercomFunction)
+                if (EnableIntercomFunction.IsChecked != settings_.IsEnableIntercomFunction)
                 {
                     initPage();
                 }
@@ -322,7 +322,7 @@ namespace InitializationTool.src.page
         private void BackButtonClick(object sender, RoutedEventArgs e)
         {
             // IsChecked is a nullable bool. A null (indeterminate) state is stored as false.
-            settings_.IsEnableIntercomFunction = (EnableItercomFunction.IsChecked == true) ? true : false;
+            settings_.IsEnableIntercomFunction = (EnableIntercomFunction.IsChecked == true) ? true : false;
 
             object[] param = { page_control_ };
             // Back returns to the SDI page for the two-output configuration and to the TX page for
@@ -338,9 +338,9 @@ namespace InitializationTool.src.page
 
         private void StartButtonClick(object sender, RoutedEventArgs e)
         {
-            settings_.IsEnableIntercomFunction = (EnableItercomFunction.IsChecked == true) ? true: false;
+            settings_.IsEnableIntercomFunction = (EnableIntercomFunction.IsChecked == true) ? true: false;
 
-            if (EnableItercomFunction.IsChecked == true)
+            if (EnableIntercomFunction.IsChecked == true)
             {
                 DeviceNameFilter filter = null;
                 // The return value is not checked here. Start is disabled while the function is on
@@ -353,7 +353,7 @@ namespace InitializationTool.src.page
             page_control_.PageMove(PageId.SETTING_PROGRESS, param);
         }
 
-        private void EnableItercomFunction_Checked(object sender, RoutedEventArgs e)
+        private void EnableIntercomFunction_Checked(object sender, RoutedEventArgs e)
         {
             updateComboBox(true, AudioInterfaceComboBox);
             updateComboBox(false, AudioIn12ComboBox);
@@ -361,7 +361,7 @@ namespace InitializationTool.src.page
             initComboBoxItemList();
         }
 
-        private void EnableItercomFunction_Unchecked(object sender, RoutedEventArgs e)
+        private void EnableIntercomFunction_Unchecked(object sender, RoutedEventArgs e)
         {
             updateComboBox(false, AudioInterfaceComboBox);
 
@@ -382,7 +382,7 @@ namespace InitializationTool.src.page
                 return;
             }
 
-            // disableTextBox は全部 not_avilableを入れるため1chのみの時には呼出しちゃだめ
+            // disableTextBox は全部 not_available_text_を入れるため1chのみの時には呼出しちゃだめ
             enableTextBox();
 
             // The 3/4 text shows whichever pair is not chosen for 1/2. At index 0 that is the last
@@ -405,7 +405,7 @@ namespace InitializationTool.src.page
                 return;
             }
 
-            // disableTextBox は全部 not_avilableを入れるため1chのみの時には呼出しちゃだめ
+            // disableTextBox は全部 not_available_text_を入れるため1chのみの時には呼出しちゃだめ
             enableTextBox();
 
             // Output mirror of the input rule: the 3/4 text shows the pair not picked for 1/2.
@@ -424,8 +424,8 @@ namespace InitializationTool.src.page
             // default_combobox_item_ が選択されていた時
             if (!GetDeviceNameFilter(text, ref filter))
             {
-                // 他の操作{EnableItercomFunction}で強制的に発火されるが
-                if(EnableItercomFunction.IsChecked == true)
+                // 他の操作{EnableIntercomFunction}で強制的に発火されるが
+                if(EnableIntercomFunction.IsChecked == true)
                 { 
                     StartButton.IsEnabled = false;
                 }

@@ -49,11 +49,11 @@ namespace InitializationTool.src.page
 
 		private void InitText()
 		{
-			CCMAdressTextbox.Text = settings_.TX_CCMAddress;
+			CCMAddressTextbox.Text = settings_.TX_CCMAddress;
 			CCMPortTextbox.Text = settings_.TX_CCMPort;
 			UserNameTextbox.Text = settings_.TX_UserName;
 			PasswordBox.Password = settings_.TX_Password;
-			PlanePasswordBox.Text = settings_.TX_Password;
+			PlainPasswordBox.Text = settings_.TX_Password;
 			updateUserNameView();
 			// The label and box visibility follow the saved password, so TX_Password must not be
 			// null here.
@@ -89,12 +89,12 @@ namespace InitializationTool.src.page
 
 			if (true == ShowPassword.IsChecked)
 			{
-				PlanePasswordBox.Visibility = Visibility.Visible;
+				PlainPasswordBox.Visibility = Visibility.Visible;
 				PasswordBox.Visibility = Visibility.Collapsed;
 			}
 			else
 			{
-				PlanePasswordBox.Visibility = Visibility.Collapsed;
+				PlainPasswordBox.Visibility = Visibility.Collapsed;
 				PasswordBox.Visibility = Visibility.Visible;
 			}
 		}
@@ -107,7 +107,7 @@ namespace InitializationTool.src.page
 		{
 			if (true == ShowPassword.IsChecked)
 			{
-				return PlanePasswordBox.Text;
+				return PlainPasswordBox.Text;
 			}
 			return PasswordBox.Password;
 		}
@@ -140,26 +140,26 @@ namespace InitializationTool.src.page
 			{
 				// CheckHostName only classifies the text; a Dns name is then resolved so an
 				// unknown host is reported before moving on.
-				UriHostNameType nametype = Uri.CheckHostName(CCMAdressTextbox.Text);
+				UriHostNameType nametype = Uri.CheckHostName(CCMAddressTextbox.Text);
 
 				Logger.Debug(string.Format("hostname type: {0}", nametype));
 
 				switch (nametype)
 				{
 				case UriHostNameType.Dns:
-					var hostEntry = Dns.GetHostAddresses(CCMAdressTextbox.Text);
+					var hostEntry = Dns.GetHostAddresses(CCMAddressTextbox.Text);
 					break;
 
 				case UriHostNameType.IPv4:
 				case UriHostNameType.IPv6:
 					IPAddress retIp = null;
-					if (false == IPAddress.TryParse(CCMAdressTextbox.Text, out retIp))
+					if (false == IPAddress.TryParse(CCMAddressTextbox.Text, out retIp))
 					{
 						throw new FormatException();
 					}
 					// The unspecified IPv4 address parses, so it is rejected explicitly; other
 					// text forms of it are not caught here.
-					if (CCMAdressTextbox.Text == "0.0.0.0")
+					if (CCMAddressTextbox.Text == "0.0.0.0")
 					{
 						throw new FormatException();
 					}
@@ -252,7 +252,7 @@ namespace InitializationTool.src.page
 		{
 			// Going back saves the fields without validation so the entries survive a round trip
 			// through the previous page.
-			settings_.TX_CCMAddress = CCMAdressTextbox.Text;
+			settings_.TX_CCMAddress = CCMAddressTextbox.Text;
 			settings_.TX_CCMPort = CCMPortTextbox.Text;
 			settings_.TX_UserName = UserNameTextbox.Text;
 			// セキュアストリング戻すとバグるので
@@ -272,7 +272,7 @@ namespace InitializationTool.src.page
 			{
 				return;
 			}
-			settings_.TX_CCMAddress = CCMAdressTextbox.Text;
+			settings_.TX_CCMAddress = CCMAddressTextbox.Text;
 			settings_.TX_CCMPort = CCMPortTextbox.Text;
 			settings_.TX_UserName = UserNameTextbox.Text;
 			// セキュアストリング戻すとバグるので
@@ -287,9 +287,9 @@ namespace InitializationTool.src.page
 			updateUserNameView();
 		}
 
-		private void PlanePasswordBox_TextChanged(object sender, TextChangedEventArgs e)
+		private void PlainPasswordBox_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			updatePasswordView(PlanePasswordBox.Text.Length);
+			updatePasswordView(PlainPasswordBox.Text.Length);
 		}
 
 		private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
@@ -301,20 +301,20 @@ namespace InitializationTool.src.page
 		{
 			// Copies the masked value into the plain box so toggling keeps the same password, then
 			// puts the caret at the end.
-			PlanePasswordBox.Text = PasswordBox.Password;
-			updatePasswordView(PlanePasswordBox.Text.Length);
-			PlanePasswordBox.Focus();
-			PlanePasswordBox.SelectionStart = PlanePasswordBox.Text.Length;
+			PlainPasswordBox.Text = PasswordBox.Password;
+			updatePasswordView(PlainPasswordBox.Text.Length);
+			PlainPasswordBox.Focus();
+			PlainPasswordBox.SelectionStart = PlainPasswordBox.Text.Length;
 		}
 
 		private void ShowPassword_Unchecked(object sender, RoutedEventArgs e)
 		{
-			PasswordBox.Password = PlanePasswordBox.Text;
+			PasswordBox.Password = PlainPasswordBox.Text;
 			updatePasswordView(PasswordBox.Password.Length);
 			PasswordBox.Focus();
 			// Places the caret at the end of the copied password, matching the behaviour of the
 			// checked state.
-			SetSelection(PasswordBox, PlanePasswordBox.Text.Length, 0);
+			SetSelection(PasswordBox, PlainPasswordBox.Text.Length, 0);
 		}
 	}
 }
