@@ -34,20 +34,20 @@ namespace InitializationTool.src.page
         {
             // The page control itself is the only argument handed to the settings, reset,
             // diagnosis and about pages.
-            object[] ts_array = { page_control_ };
-            page_control_.PageMove(PageId.SETTING_RX, ts_array);
+            object[] obj_array = { page_control_ };
+            page_control_.PageMove(PageId.SETTING_RX, obj_array);
         }
 
         private void ResetButtonClick(object sender, RoutedEventArgs e)
         {
-            object[] ts_array = { page_control_ };
-            page_control_.PageMove(PageId.RESET, ts_array);
+            object[] obj_array = { page_control_ };
+            page_control_.PageMove(PageId.RESET, obj_array);
         }
 
         private void DiagnosisButtonClick(object sender, RoutedEventArgs e)
         {
-            object[] ts_array = {page_control_ };
-            page_control_.PageMove(PageId.DIAGNOSIS_PROGRESS, ts_array);
+            object[] obj_array = {page_control_ };
+            page_control_.PageMove(PageId.DIAGNOSIS_PROGRESS, obj_array);
         }
 
         private void PortCheckButtonClick(object sender, RoutedEventArgs e)
@@ -57,8 +57,8 @@ namespace InitializationTool.src.page
 
         private void AboutButtonClick(object sender, RoutedEventArgs e)
         {
-            object[] ts_array = { page_control_ };
-            page_control_.PageMove(PageId.ABOUT, ts_array);
+            object[] obj_array = { page_control_ };
+            page_control_.PageMove(PageId.ABOUT, obj_array);
         }
 
         private void QuitButtonClick(object sender, RoutedEventArgs e)

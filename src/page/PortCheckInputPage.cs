@@ -10,7 +10,7 @@ using System.Windows.Input;
 namespace InitializationTool.src.page
 {
     /// <summary>
-    /// PortCheckInputPage.xaml 的相互作用ロジック
+    /// PortCheckInputPage.xaml の相互作用ロジック
     /// </summary>
     public partial class PortCheckInputPage : Page
     {
